@@ -1,0 +1,11 @@
+namespace RENRILIA.Cargo.NetFax
+{
+    /// <summary>
+    /// Has no fields or methods; constructing it does nothing.
+    /// </summary>
+    class FaxClose
+    {
+        public FaxClose()
+        { }
+    }
+}
