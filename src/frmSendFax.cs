@@ -9,7 +9,6 @@ using RENRILIA.Base.Base;
 using RENRILIA.Base.Common;
 using System.Threading;
 using System.Configuration;
-using C1.Win.C1Sizer;
 namespace RENRILIA.Cargo.NetFax
 {
     public class frmSendFax : Form

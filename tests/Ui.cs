@@ -1,0 +1,120 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RENRILIA.Cargo.NetFax.Tests
+{
+    /// <summary>
+    /// Reaches the dialog's private members, pumps its messages and answers the dialogs it opens.
+    /// </summary>
+    static class Ui
+    {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+        public static T Get<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, Private).GetValue(owner);
+        }
+
+        public static void Call(object owner, string name)
+        {
+            owner.GetType().GetMethod(name, Private).Invoke(owner, new object[] { null, null });
+        }
+
+        public static bool WaitFor(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (!done())
+            {
+                if (DateTime.Now > end)
+                {
+                    return false;
+                }
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Hands each form that opens from now on, in turn, to the next answer, on the form's own
+        /// thread, and returns what the answers returned.
+        /// </summary>
+        public static List<string> Answer(params Func<Form, string> [] answers)
+        {
+            List<string> said = new List<string>();
+            List<Form> seen = new List<Form>(OpenForms());
+            Thread watcher = new Thread(delegate()
+            {
+                DateTime end = DateTime.Now.AddSeconds(30);
+                while (said.Count < answers.Length && DateTime.Now < end)
+                {
+                    foreach (Form form in OpenForms())
+                    {
+                        // Mono makes a form visible before its Load has run; Shown comes after it.
+                        if (said.Count < answers.Length && !seen.Contains(form)
+                            && (bool)typeof(Form).GetField("shown_raised", Private).GetValue(form))
+                        {
+                            seen.Add(form);
+                            Func<Form, string> answer = answers[said.Count];
+                            said.Add((string)form.Invoke((Func<string>)delegate()
+                            {
+                                try
+                                {
+                                    return answer(form);
+                                }
+                                catch (Exception e)
+                                {
+                                    form.Close();
+                                    return e.ToString();
+                                }
+                            }));
+                        }
+                    }
+                    Thread.Sleep(50);
+                }
+            });
+            watcher.IsBackground = true;
+            watcher.Start();
+            return said;
+        }
+
+        /// <summary>
+        /// The text of a message box, after which the answer presses its button for result.
+        /// </summary>
+        public static Func<Form, string> Press(DialogResult result)
+        {
+            return delegate(Form box)
+            {
+                string text = (string)box.GetType().GetField("msgbox_text", Private).GetValue(box);
+                foreach (Control control in box.Controls)
+                {
+                    Button button = control as Button;
+                    if (button != null && button.DialogResult == result)
+                    {
+                        button.PerformClick();
+                    }
+                }
+                return text;
+            };
+        }
+
+        private static Form[] OpenForms()
+        {
+            ArrayList forms = new ArrayList();
+            try
+            {
+                forms.AddRange(Application.OpenForms);
+            }
+            catch (InvalidOperationException)
+            {
+                // Opened or closed meanwhile: seen on the next round.
+            }
+            return (Form[])forms.ToArray(typeof(Form));
+        }
+    }
+}
