@@ -109,8 +109,9 @@ namespace RENRILIA.Cargo.NetFax
             dataGridView1.Columns[6].Visible = false;
             dataGridView1.Columns[7].Visible = false;
 
-            // Submission and status polling run on two threads that share senddt. The status
-            // thread only picks up rows once the submit thread has set submitflg to "1".
+            // Submission and status polling run on two threads that share senddt and lock it
+            // for each row's turn. The status thread only picks up rows once the submit thread
+            // has set submitflg to "1".
             WindowState = FormWindowState.Minimized;
             ThreadStart submitStart = new ThreadStart(star);
             this.pri_threadSubmit = new Thread(submitStart);
@@ -883,6 +884,7 @@ namespace RENRILIA.Cargo.NetFax
             while (i < senddt.Rows.Count)
             {
                 for (int j = 0; j < senddt.Rows.Count; j++)
+                lock (senddt)
                 {
                     senddt.Rows[j]["submitcn"] = "正在提交";
                     dataGridView1.DataSource = senddt;
@@ -941,6 +943,7 @@ namespace RENRILIA.Cargo.NetFax
             while (i < senddt.Rows.Count)
             {
                 for (int j = 0; j < senddt.Rows.Count; j++)
+                lock (senddt)
                 {
                     dr = senddt.Rows[j];
                     // Only rows that were submitted and not yet finished are polled. A send flag

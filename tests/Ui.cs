@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using YtFaxWebService;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -15,16 +17,38 @@ namespace RENRILIA.Cargo.NetFax.Tests
     static class Ui
     {
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+        private static FaxServer service;
+
+        /// <summary>
+        /// Starts the stand-in fax service once, and points the service URL setting at it: under
+        /// Mono's test host, which has no entry assembly, the settings read no config file.
+        /// </summary>
+        public static void StartService()
+        {
+            if (service == null)
+            {
+                service = new FaxServer();
+                service.Start(8731);
+                Type settings = typeof(NetFax).Assembly.GetType("RENRILIA.Cargo.NetFax.Properties.Settings");
+                SettingsBase values = (SettingsBase)settings.GetProperty("Default").GetValue(null);
+                values["RENRILIA_Cargo_NetFax_cn_tel99_service_YtFaxWebService"] = "http://localhost:8731/YtFaxWebService.asmx";
+            }
+        }
+
         public static T Get<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, Private).GetValue(owner);
         }
 
-        public static void Call(object owner, string name)
+        public static object Call(object owner, string name, params object[] args)
         {
-            owner.GetType().GetMethod(name, Private).Invoke(owner, new object[] { null, null });
+            return owner.GetType().GetMethod(name, Private).Invoke(owner, args);
         }
 
+        /// <summary>
+        /// Waits without painting: the dialog's worker threads update its grid, and Mono's GDI+
+        /// does not bear painting on two threads at once.
+        /// </summary>
         public static bool WaitFor(Func<bool> done)
         {
             DateTime end = DateTime.Now.AddSeconds(30);
@@ -34,7 +58,6 @@ namespace RENRILIA.Cargo.NetFax.Tests
                 {
                     return false;
                 }
-                Application.DoEvents();
                 Thread.Sleep(20);
             }
             return true;
@@ -84,19 +107,18 @@ namespace RENRILIA.Cargo.NetFax.Tests
         }
 
         /// <summary>
-        /// The text of a message box, after which the answer presses its button for result.
+        /// The text of a message box, after which the answer presses its button of that text.
         /// </summary>
-        public static Func<Form, string> Press(DialogResult result)
+        public static Func<Form, string> Press(string button)
         {
             return delegate(Form box)
             {
                 string text = (string)box.GetType().GetField("msgbox_text", Private).GetValue(box);
                 foreach (Control control in box.Controls)
                 {
-                    Button button = control as Button;
-                    if (button != null && button.DialogResult == result)
+                    if (control is Button && control.Text == button)
                     {
-                        button.PerformClick();
+                        ((Button)control).PerformClick();
                     }
                 }
                 return text;

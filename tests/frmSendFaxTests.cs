@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Configuration;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -16,6 +18,7 @@ namespace RENRILIA.Cargo.NetFax.Tests
 
         public frmSendFaxTests()
         {
+            Ui.StartService();
             form.pathFile = Path.GetTempFileName();
             File.WriteAllText(form.pathFile, "fax document");
             form.Show();
@@ -24,6 +27,14 @@ namespace RENRILIA.Cargo.NetFax.Tests
 
         public void Dispose()
         {
+            foreach (string loop in new string[] { "pri_threadSubmit", "pri_threadSend" })
+            {
+                Thread thread = Ui.Get<Thread>(form, loop);
+                if (thread != null)
+                {
+                    thread.Abort();
+                }
+            }
             form.Dispose();
             File.Delete(form.pathFile);
         }
@@ -38,10 +49,10 @@ namespace RENRILIA.Cargo.NetFax.Tests
         public void ParameterLinkShowsThePanelAndHidesItAgain()
         {
             GroupBox panel = Ui.Get<GroupBox>(form, "groupBox1");
-            Ui.Call(form, "labConfig_Click");
+            Ui.Call(form, "labConfig_Click", null, null);
             Assert.Equal(1060, form.Width);
             Assert.True(panel.Left < form.ClientSize.Width);
-            Ui.Call(form, "labConfig_Click");
+            Ui.Call(form, "labConfig_Click", null, null);
             Assert.Equal(511, form.Width);
             Assert.True(panel.Left >= form.ClientSize.Width);
         }
@@ -84,8 +95,75 @@ namespace RENRILIA.Cargo.NetFax.Tests
                 config.Close();
                 return ((frmConfig)config).txtFaxFilePath.Text;
             });
-            Ui.Call(form, "btnConfig_Click");
+            Ui.Call(form, "btnConfig_Click", null, null);
             Assert.Equal(form.pathFile, said[0]);
+        }
+
+        private bool LoopsEnded()
+        {
+            return Ui.WaitFor(() => !Ui.Get<Thread>(form, "pri_threadSubmit").IsAlive && !Ui.Get<Thread>(form, "pri_threadSend").IsAlive);
+        }
+
+        [Fact]
+        public void SendSubmitsEachNumberAndFollowsItToItsEnd()
+        {
+            Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678;02087654321,208";
+            Ui.Get<Button>(form, "btnSendFax").PerformClick();
+            Assert.True(LoopsEnded());
+            DataTable faxes = form.funsenddt();
+            Assert.Equal(2, faxes.Rows.Count);
+            foreach (DataRow row in faxes.Rows)
+            {
+                Assert.Equal("提交成功", row["submitcn"]);
+                Assert.Equal("发送成功", row["sendcn"]);
+            }
+            // With no time picked, the fax is sent now.
+            Assert.InRange(DateTime.Parse(form.funsendfax().SendTime), DateTime.Now.AddMinutes(-1), DateTime.Now);
+        }
+
+        [Theory]
+        [InlineData("", "3", 0, "请至少输入一个传真号码")]
+        [InlineData("01012345678;010-1234", "3", 0, "传真号码'010-1234'格式错误，请更改")]
+        [InlineData("01012345678;01012345678", "3", 0, "传真号码'01012345678'有重复")]
+        [InlineData("01012345678", "3a", 0, "重发间隔时间'3a'格式错误，请更改")]
+        [InlineData("01012345678", "31", 0, "重发间隔时间为30分钟以内，请重新设定")]
+        [InlineData("01012345678", "3", -1, "发送时间早于当前时间，请重新设定")]
+        [InlineData("01012345678", "3", 32, "发送时间大于当前时间超过一个月，请重新设定")]
+        public void SendRefusesWhatItsChecksFind(string numbers, string resendInterval, int sendInDays, string message)
+        {
+            Ui.Get<TextBox>(form, "txtFaxNumList").Text = numbers;
+            Ui.Get<TextBox>(form, "txtResendTimes").Text = resendInterval;
+            if (sendInDays != 0)
+            {
+                Ui.Get<UCDateTimePick>(form, "ucDateTimePick1").DateTimeValue = DateTime.Now.AddDays(sendInDays).ToString("yyyy-MM-dd HH:mm:ss");
+            }
+            List<string> said = Ui.Answer(Ui.Press("OK"));
+            Ui.Get<Button>(form, "btnSendFax").PerformClick();
+            Assert.Equal(message, said[0]);
+            Assert.Null(Ui.Get<Thread>(form, "pri_threadSubmit"));
+        }
+
+        [Fact]
+        public void ScheduledSendTimeIsPickedAndSentAsSendTime()
+        {
+            UCDateTimePick picker = Ui.Get<UCDateTimePick>(form, "ucDateTimePick1");
+            Ui.Get<CheckBox>(form, "checkBox1").Checked = true;
+            Ui.Call(picker, "txtDateTimeValue_MouseDown", null, null);
+            DateTime tomorrow = DateTime.Today.AddDays(1);
+            picker.monthCalendar1.SetDate(tomorrow);
+            picker.dateTimePicker1.Value = tomorrow.AddHours(10.5);
+            Ui.Get<Button>(picker, "btnOK").PerformClick();
+            string picked = tomorrow.ToString("yyyy-MM-dd") + " 10:30:00";
+            Assert.Equal(picked, Ui.Get<TextBox>(picker, "txtDateTimeValue").Text);
+
+            Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678";
+            Ui.Get<Button>(form, "btnSendFax").PerformClick();
+            Assert.Equal(picked, form.funsendfax().SendTime);
+            DataRow fax = form.funsenddt().Rows[0];
+            Assert.True(Ui.WaitFor(() => fax["sendcn"].ToString() == "正在发送"));
+            Thread.Sleep(500);
+            Assert.Equal("0", fax["sendflg"]);
+            Assert.True(Ui.Get<Thread>(form, "pri_threadSend").IsAlive);
         }
 
         [Fact]
