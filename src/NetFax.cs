@@ -193,6 +193,7 @@ namespace RENRILIA.Cargo.NetFax
                                         }
                                         else
                                         {
+                                            inputrow["submitflg"] = "-1";
                                             inputrow["submitcn"] = "提交失败";
                                             boolSendFlg = false;
                                         }
@@ -271,7 +272,7 @@ namespace RENRILIA.Cargo.NetFax
         {
             // Only rows with submitflg "1" and sendflg "0" are queried; other rows are returned
             // without a query. Returns null only when FaxConfigHost.xml is missing. The row needs
-            // the BatchNo, RefID, sendflg, sendcn, failedReason and reason columns.
+            // the BatchNo, RefID, sendflg, sendcn and failedReason columns.
             int ret = 0;
             string strOutPutXML = "";
             string strErr = "";
@@ -377,14 +378,12 @@ namespace RENRILIA.Cargo.NetFax
                 {
                     if (ret == -1)
                     {
-                        strErr = "会话建立失败";
-                        // Session errors go to the reason column, separate from failedReason,
-                        // which holds send failures.
-                        drFaxNum["reason"] = "会话建立失败，失败原因：" + strErr;
+                        // Session errors go to failedReason, which the grid shows as 错误原因.
+                        drFaxNum["failedReason"] = "会话建立失败，失败原因：" + strErr;
                     }
                     if (ret == -2)
                     {
-                        drFaxNum["reason"] = "提取会话参数失败，失败原因：" + strErr;
+                        drFaxNum["failedReason"] = "提取会话参数失败，失败原因：" + strErr;
                     }
                 }
                 // Returns the same row instance that was passed in, with its edits committed.

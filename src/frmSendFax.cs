@@ -101,13 +101,12 @@ namespace RENRILIA.Cargo.NetFax
 
             senddt = funSetFaxList(strFaxNumList, senddt);
             dataGridView1.DataSource = senddt;
-            // These indices depend on the order of the designer columns and of any columns the
-            // grid adds for table fields they do not bind. Adding a column to initDataTable or the
-            // designer shifts which ones are hidden.
-            dataGridView1.Columns[1].Visible = false;
-            dataGridView1.Columns[3].Visible = false;
-            dataGridView1.Columns[6].Visible = false;
-            dataGridView1.Columns[7].Visible = false;
+            // The grid adds a column, named after the field, for each table field that the designer
+            // columns do not bind; the flag and key fields among them are hidden.
+            dataGridView1.Columns["submitflg"].Visible = false;
+            dataGridView1.Columns["sendflg"].Visible = false;
+            dataGridView1.Columns["BatchNo"].Visible = false;
+            dataGridView1.Columns["RefID"].Visible = false;
 
             // Submission and status polling run on two threads that share senddt and lock it
             // for each row's turn. The status thread only picks up rows once the submit thread
@@ -912,10 +911,10 @@ namespace RENRILIA.Cargo.NetFax
                             {
 
                                 i++;
-                                pri_threadSubmit.Abort();
                                 frmReturnXML frmXML = new frmReturnXML();
                                 frmXML.INPUTXML = strInputXML;
                                 frmXML.ShowDialog();
+                                pri_threadSubmit.Abort();
                                 break;
                             }
                         }
@@ -962,6 +961,13 @@ namespace RENRILIA.Cargo.NetFax
                         {
                             i++;
                         }
+                    }
+                    // A refused row is never sent; it counts as finished once.
+                    if (senddt.Rows[j]["submitflg"].ToString() == "-1"
+                        && senddt.Rows[j]["sendflg"].ToString() == "0")
+                    {
+                        senddt.Rows[j]["sendflg"] = "-1";
+                        i++;
                     }
                 }
             }

@@ -88,7 +88,19 @@ namespace RENRILIA.Cargo.NetFax.Tests
         }
 
         [Fact]
-        public void RefusedLoginSendsNothing()
+        public void RefusedSendEndsTheFax()
+        {
+            DataTable faxes = FaxList("1.5");
+            string strErr, strInputXML;
+            Assert.Equal(0, Send(faxes.Rows[0], document, DateTime.Now, out strErr, out strInputXML));
+            Assert.Equal("", strInputXML);
+            Assert.Equal("-1", faxes.Rows[0]["submitflg"]);
+            Assert.Equal("提交失败", faxes.Rows[0]["submitcn"]);
+            Assert.StartsWith("错误代码：103      错误信息：", faxes.Rows[0]["failedReason"].ToString());
+        }
+
+        [Fact]
+        public void RefusedLoginSendsAndQueriesNothing()
         {
             UseConfig("<Hosts><HostType>AppKey</HostType><HostName>RENRILIA</HostName></Hosts>");
             DataTable faxes = FaxList("01012345678");
@@ -96,6 +108,10 @@ namespace RENRILIA.Cargo.NetFax.Tests
             Assert.Equal(-1, Send(faxes.Rows[0], document, DateTime.Now, out strErr, out strInputXML));
             Assert.Equal("会话建立失败，失败原因：AppKey或LoginCode为空", strErr);
             Assert.Equal("0", faxes.Rows[0]["submitflg"]);
+            faxes.Rows[0]["submitflg"] = "1";
+            new NetFax().funCheckSendState(faxes.Rows[0]);
+            Assert.Equal("0", faxes.Rows[0]["sendflg"]);
+            Assert.Equal("会话建立失败，失败原因：AppKey或LoginCode为空", faxes.Rows[0]["failedReason"]);
         }
 
         [Fact]

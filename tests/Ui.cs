@@ -67,7 +67,7 @@ namespace RENRILIA.Cargo.NetFax.Tests
         /// Hands each form that opens from now on, in turn, to the next answer, on the form's own
         /// thread, and returns what the answers returned.
         /// </summary>
-        public static List<string> Answer(params Func<Form, string> [] answers)
+        public static List<string> Answer(params Func<Form, string>[] answers)
         {
             List<string> said = new List<string>();
             List<Form> seen = new List<Form>(OpenForms());
@@ -84,18 +84,19 @@ namespace RENRILIA.Cargo.NetFax.Tests
                         {
                             seen.Add(form);
                             Func<Form, string> answer = answers[said.Count];
-                            said.Add((string)form.Invoke((Func<string>)delegate()
+                            // Said on the form's thread, before its modal loop can return.
+                            form.Invoke((MethodInvoker)delegate()
                             {
                                 try
                                 {
-                                    return answer(form);
+                                    said.Add(answer(form));
                                 }
                                 catch (Exception e)
                                 {
+                                    said.Add(e.ToString());
                                     form.Close();
-                                    return e.ToString();
                                 }
-                            }));
+                            });
                         }
                     }
                     Thread.Sleep(50);

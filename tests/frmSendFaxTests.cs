@@ -30,9 +30,11 @@ namespace RENRILIA.Cargo.NetFax.Tests
             foreach (string loop in new string[] { "pri_threadSubmit", "pri_threadSend" })
             {
                 Thread thread = Ui.Get<Thread>(form, loop);
-                if (thread != null)
+                if (thread != null && thread.IsAlive)
                 {
+                    // Only after a failure: Mono may crash on an aborted thread.
                     thread.Abort();
+                    thread.Join();
                 }
             }
             form.Dispose();
@@ -107,16 +109,18 @@ namespace RENRILIA.Cargo.NetFax.Tests
         [Fact]
         public void SendSubmitsEachNumberAndFollowsItToItsEnd()
         {
-            Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678;02087654321,208";
+            // The stand-in refuses 1.5, which passes the dialog's check.
+            Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678;02087654321,208;1.5";
             Ui.Get<Button>(form, "btnSendFax").PerformClick();
             Assert.True(LoopsEnded());
             DataTable faxes = form.funsenddt();
-            Assert.Equal(2, faxes.Rows.Count);
-            foreach (DataRow row in faxes.Rows)
+            for (int i = 0; i < 2; i++)
             {
-                Assert.Equal("提交成功", row["submitcn"]);
-                Assert.Equal("发送成功", row["sendcn"]);
+                Assert.Equal("提交成功", faxes.Rows[i]["submitcn"]);
+                Assert.Equal("发送成功", faxes.Rows[i]["sendcn"]);
             }
+            Assert.Equal("提交失败", faxes.Rows[2]["submitcn"]);
+            Assert.StartsWith("错误代码：", faxes.Rows[2]["failedReason"].ToString());
             // With no time picked, the fax is sent now.
             Assert.InRange(DateTime.Parse(form.funsendfax().SendTime), DateTime.Now.AddMinutes(-1), DateTime.Now);
         }
@@ -149,11 +153,11 @@ namespace RENRILIA.Cargo.NetFax.Tests
             UCDateTimePick picker = Ui.Get<UCDateTimePick>(form, "ucDateTimePick1");
             Ui.Get<CheckBox>(form, "checkBox1").Checked = true;
             Ui.Call(picker, "txtDateTimeValue_MouseDown", null, null);
-            DateTime tomorrow = DateTime.Today.AddDays(1);
-            picker.monthCalendar1.SetDate(tomorrow);
-            picker.dateTimePicker1.Value = tomorrow.AddHours(10.5);
+            DateTime later = DateTime.Now.AddSeconds(3);
+            picker.monthCalendar1.SetDate(later.Date);
+            picker.dateTimePicker1.Value = later;
             Ui.Get<Button>(picker, "btnOK").PerformClick();
-            string picked = tomorrow.ToString("yyyy-MM-dd") + " 10:30:00";
+            string picked = later.ToString("yyyy-MM-dd HH:mm:ss");
             Assert.Equal(picked, Ui.Get<TextBox>(picker, "txtDateTimeValue").Text);
 
             Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678";
@@ -161,9 +165,36 @@ namespace RENRILIA.Cargo.NetFax.Tests
             Assert.Equal(picked, form.funsendfax().SendTime);
             DataRow fax = form.funsenddt().Rows[0];
             Assert.True(Ui.WaitFor(() => fax["sendcn"].ToString() == "正在发送"));
-            Thread.Sleep(500);
             Assert.Equal("0", fax["sendflg"]);
-            Assert.True(Ui.Get<Thread>(form, "pri_threadSend").IsAlive);
+            Assert.True(LoopsEnded());
+            Assert.Equal("发送成功", fax["sendcn"]);
+            Assert.True(DateTime.Now >= DateTime.Parse(picked));
+        }
+
+        [Fact]
+        public void UnansweredSubmissionShowsTheRequestXmlOnYes()
+        {
+            // The stand-in cannot read a request whose page header holds a bare "&", and answers
+            // it with a fault.
+            Ui.Get<TextBox>(form, "txtPageHead").Text = "To: A&B";
+            Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678";
+            List<string> said = Ui.Answer(Ui.Press("Yes"), delegate(Form shown)
+            {
+                shown.Close();
+                return ((frmReturnXML)shown).INPUTXML;
+            });
+            Ui.Get<Button>(form, "btnSendFax").PerformClick();
+            Assert.True(Ui.WaitFor(() => said.Count == 2));
+            Assert.StartsWith("传真提交失败，失败原因：", said[0]);
+            Assert.Contains("<ActionCode>Fax01</ActionCode>", said[1]);
+            Assert.Contains("<PageHead>To: A&B</PageHead>", said[1]);
+            // Nothing answers this fax any more: its status loop is ended as for a refused one.
+            DataTable faxes = form.funsenddt();
+            lock (faxes)
+            {
+                faxes.Rows[0]["submitflg"] = "-1";
+            }
+            Assert.True(LoopsEnded());
         }
 
         [Fact]
