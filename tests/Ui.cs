@@ -18,6 +18,7 @@ namespace RENRILIA.Cargo.NetFax.Tests
     {
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
         private static FaxServer service;
+        private static volatile int round = 0;
 
         /// <summary>
         /// Starts the stand-in fax service once, and points the service URL setting at it: under
@@ -27,11 +28,12 @@ namespace RENRILIA.Cargo.NetFax.Tests
         {
             if (service == null)
             {
-                service = new FaxServer();
-                service.Start(8731);
                 Type settings = typeof(NetFax).Assembly.GetType("RENRILIA.Cargo.NetFax.Properties.Settings");
                 SettingsBase values = (SettingsBase)settings.GetProperty("Default").GetValue(null);
                 values["RENRILIA_Cargo_NetFax_cn_tel99_service_YtFaxWebService"] = "http://localhost:8731/YtFaxWebService.asmx";
+                FaxServer server = new FaxServer();
+                server.Start(8731);
+                service = server;
             }
         }
 
@@ -65,16 +67,17 @@ namespace RENRILIA.Cargo.NetFax.Tests
 
         /// <summary>
         /// Hands each form that opens from now on, in turn, to the next answer, on the form's own
-        /// thread, and returns what the answers returned.
+        /// thread, and returns what the answers returned; until StopAnswering.
         /// </summary>
         public static List<string> Answer(params Func<Form, string>[] answers)
         {
             List<string> said = new List<string>();
             List<Form> seen = new List<Form>(OpenForms());
+            int mine = round;
             Thread watcher = new Thread(delegate()
             {
                 DateTime end = DateTime.Now.AddSeconds(30);
-                while (said.Count < answers.Length && DateTime.Now < end)
+                while (said.Count < answers.Length && DateTime.Now < end && round == mine)
                 {
                     foreach (Form form in OpenForms())
                     {
@@ -85,18 +88,26 @@ namespace RENRILIA.Cargo.NetFax.Tests
                             seen.Add(form);
                             Func<Form, string> answer = answers[said.Count];
                             // Said on the form's thread, before its modal loop can return.
-                            form.Invoke((MethodInvoker)delegate()
+                            try
                             {
-                                try
+                                form.Invoke((MethodInvoker)delegate()
                                 {
-                                    said.Add(answer(form));
-                                }
-                                catch (Exception e)
-                                {
-                                    said.Add(e.ToString());
-                                    form.Close();
-                                }
-                            });
+                                    try
+                                    {
+                                        said.Add(answer(form));
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        said.Add(e.ToString());
+                                        form.Close();
+                                    }
+                                });
+                            }
+                            catch (Exception e)
+                            {
+                                // Closed meanwhile.
+                                said.Add(e.ToString());
+                            }
                         }
                     }
                     Thread.Sleep(50);
@@ -105,6 +116,11 @@ namespace RENRILIA.Cargo.NetFax.Tests
             watcher.IsBackground = true;
             watcher.Start();
             return said;
+        }
+
+        public static void StopAnswering()
+        {
+            round++;
         }
 
         /// <summary>

@@ -27,6 +27,7 @@ namespace RENRILIA.Cargo.NetFax.Tests
 
         public void Dispose()
         {
+            Ui.StopAnswering();
             foreach (string loop in new string[] { "pri_threadSubmit", "pri_threadSend" })
             {
                 Thread thread = Ui.Get<Thread>(form, loop);
@@ -153,7 +154,7 @@ namespace RENRILIA.Cargo.NetFax.Tests
             UCDateTimePick picker = Ui.Get<UCDateTimePick>(form, "ucDateTimePick1");
             Ui.Get<CheckBox>(form, "checkBox1").Checked = true;
             Ui.Call(picker, "txtDateTimeValue_MouseDown", null, null);
-            DateTime later = DateTime.Now.AddSeconds(3);
+            DateTime later = DateTime.Now.AddSeconds(5);
             picker.monthCalendar1.SetDate(later.Date);
             picker.dateTimePicker1.Value = later;
             Ui.Get<Button>(picker, "btnOK").PerformClick();
@@ -161,7 +162,10 @@ namespace RENRILIA.Cargo.NetFax.Tests
             Assert.Equal(picked, Ui.Get<TextBox>(picker, "txtDateTimeValue").Text);
 
             Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678";
+            // Should the time have passed meanwhile, the refusal is answered, not left open.
+            List<string> said = Ui.Answer(Ui.Press("OK"));
             Ui.Get<Button>(form, "btnSendFax").PerformClick();
+            Assert.Empty(said);
             Assert.Equal(picked, form.funsendfax().SendTime);
             DataRow fax = form.funsenddt().Rows[0];
             Assert.True(Ui.WaitFor(() => fax["sendcn"].ToString() == "正在发送"));

@@ -110,6 +110,7 @@ namespace YtFaxWebService
                 fax.FaxNum = Field(request, "FaxNum");
                 if (!Regex.IsMatch(fax.FaxNum, @"^[0-9]+(,[0-9]+)?$"))
                 {
+                    Console.WriteLine("Fax01 " + fax.FaxNum + ": refused");
                     return Reply("103", "传真号码格式错误：" + fax.FaxNum);
                 }
                 if (!DateTime.TryParse(Field(request, "SendTime"), out fax.SendTime))
