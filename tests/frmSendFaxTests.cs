@@ -168,8 +168,14 @@ namespace RENRILIA.Cargo.NetFax.Tests
             Assert.Empty(said);
             Assert.Equal(picked, form.funsendfax().SendTime);
             DataRow fax = form.funsenddt().Rows[0];
-            Assert.True(Ui.WaitFor(() => fax["sendcn"].ToString() == "正在发送"));
-            Assert.Equal("0", fax["sendflg"]);
+            Assert.True(Ui.WaitFor(delegate()
+            {
+                // Read in the status loop's turn.
+                lock (fax.Table)
+                {
+                    return fax["sendcn"].ToString() == "正在发送" && fax["sendflg"].ToString() == "0";
+                }
+            }));
             Assert.True(LoopsEnded());
             Assert.Equal("发送成功", fax["sendcn"]);
             Assert.True(DateTime.Now >= DateTime.Parse(picked));
