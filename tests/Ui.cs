@@ -12,7 +12,7 @@ using YtFaxWebService;
 namespace RENRILIA.Cargo.NetFax.Tests
 {
     /// <summary>
-    /// Reaches the dialog's private members, pumps its messages and answers the dialogs it opens.
+    /// Reaches the dialog's private members, waits on its loops and answers the dialogs it opens.
     /// </summary>
     static class Ui
     {
