@@ -110,14 +110,16 @@ namespace RENRILIA.Cargo.NetFax
 
             // Submission and status polling run on two threads that share senddt and lock it
             // for each row's turn. The status thread only picks up rows once the submit thread
-            // has set submitflg to "1".
+            // has set submitflg to "1". Both are background threads, so they end with the program.
             WindowState = FormWindowState.Minimized;
             ThreadStart submitStart = new ThreadStart(star);
             this.pri_threadSubmit = new Thread(submitStart);
+            this.pri_threadSubmit.IsBackground = true;
             this.pri_threadSubmit.Start();
 
             ThreadStart SendFlgStart = new ThreadStart(funSendFlg);
             this.pri_threadSend = new Thread(SendFlgStart);
+            this.pri_threadSend.IsBackground = true;
             this.pri_threadSend.Start();
         }
 
@@ -841,7 +843,7 @@ namespace RENRILIA.Cargo.NetFax
         private void checkBox1_CheckedChanged(object sender, EventArgs e)
         {
             // The picker is editable only while scheduled sending is checked. It starts disabled
-            // with a null value.
+            // with a null value, and unticking sets it back to null: the fax is sent now.
             if (checkBox1.Checked)
             {
                 ucDateTimePick1.Enabled = true;
@@ -849,6 +851,7 @@ namespace RENRILIA.Cargo.NetFax
             else
             {
                 ucDateTimePick1.Enabled = false;
+                ucDateTimePick1.DateTimeValue = null;
             }
         }
 
@@ -962,14 +965,18 @@ namespace RENRILIA.Cargo.NetFax
                             i++;
                         }
                     }
-                    // A refused row is never sent; it counts as finished once.
-                    if (senddt.Rows[j]["submitflg"].ToString() == "-1"
+                    // A refused row, or one left unsubmitted when the submit thread has ended, is
+                    // never sent; it counts as finished once.
+                    if ((senddt.Rows[j]["submitflg"].ToString() == "-1"
+                        || (senddt.Rows[j]["submitflg"].ToString() == "0" && !pri_threadSubmit.IsAlive))
                         && senddt.Rows[j]["sendflg"].ToString() == "0")
                     {
                         senddt.Rows[j]["sendflg"] = "-1";
                         i++;
                     }
                 }
+                // One second between rounds, so the dialog stays free to answer.
+                Thread.Sleep(1000);
             }
 
             dataGridView1.DataSource = senddt;

@@ -28,13 +28,21 @@ namespace RENRILIA.Cargo.NetFax.Tests
         {
             if (service == null)
             {
-                Type settings = typeof(NetFax).Assembly.GetType("RENRILIA.Cargo.NetFax.Properties.Settings");
-                SettingsBase values = (SettingsBase)settings.GetProperty("Default").GetValue(null);
-                values["RENRILIA_Cargo_NetFax_cn_tel99_service_YtFaxWebService"] = "http://localhost:8731/YtFaxWebService.asmx";
+                ServiceAt(8731);
                 FaxServer server = new FaxServer();
                 server.Start(8731);
                 service = server;
             }
+        }
+
+        /// <summary>
+        /// Points the service URL setting at a port of this machine.
+        /// </summary>
+        public static void ServiceAt(int port)
+        {
+            Type settings = typeof(NetFax).Assembly.GetType("RENRILIA.Cargo.NetFax.Properties.Settings");
+            SettingsBase values = (SettingsBase)settings.GetProperty("Default").GetValue(null);
+            values["RENRILIA_Cargo_NetFax_cn_tel99_service_YtFaxWebService"] = "http://localhost:" + port + "/YtFaxWebService.asmx";
         }
 
         public static T Get<T>(object owner, string name)

@@ -198,12 +198,40 @@ namespace RENRILIA.Cargo.NetFax.Tests
             Assert.StartsWith("传真提交失败，失败原因：", said[0]);
             Assert.Contains("<ActionCode>Fax01</ActionCode>", said[1]);
             Assert.Contains("<PageHead>To: A&B</PageHead>", said[1]);
-            // Nothing answers this fax any more: its status loop is ended as for a refused one.
-            DataTable faxes = form.funsenddt();
-            lock (faxes)
+            Assert.True(LoopsEnded());
+        }
+
+        [Fact]
+        public void FailedLoginEndsBothLoops()
+        {
+            // Nothing listens on port 1 of this machine.
+            Ui.ServiceAt(1);
+            try
             {
-                faxes.Rows[0]["submitflg"] = "-1";
+                Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678;02087654321";
+                List<string> said = Ui.Answer(Ui.Press("OK"));
+                Ui.Get<Button>(form, "btnSendFax").PerformClick();
+                Assert.True(Ui.WaitFor(() => said.Count == 1));
+                Assert.StartsWith("提交失败，失败原因：会话建立失败", said[0]);
+                Assert.True(LoopsEnded());
             }
+            finally
+            {
+                Ui.ServiceAt(8731);
+            }
+        }
+
+        [Fact]
+        public void UntickedScheduleSendsNow()
+        {
+            Ui.Get<CheckBox>(form, "checkBox1").Checked = true;
+            Ui.Get<UCDateTimePick>(form, "ucDateTimePick1").DateTimeValue = DateTime.Now.AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");
+            Ui.Get<CheckBox>(form, "checkBox1").Checked = false;
+            Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678";
+            List<string> said = Ui.Answer(Ui.Press("OK"));
+            Ui.Get<Button>(form, "btnSendFax").PerformClick();
+            Assert.Empty(said);
+            Assert.InRange(DateTime.Parse(form.funsendfax().SendTime), DateTime.Now.AddMinutes(-1), DateTime.Now);
             Assert.True(LoopsEnded());
         }
 
