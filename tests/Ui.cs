@@ -17,6 +17,10 @@ namespace RENRILIA.Cargo.NetFax.Tests
     static class Ui
     {
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+        /// <summary>
+        /// The port of the stand-in fax service that the tests start.
+        /// </summary>
+        public const int ServicePort = 8731;
         private static FaxServer service;
         private static volatile int round = 0;
 
@@ -28,9 +32,9 @@ namespace RENRILIA.Cargo.NetFax.Tests
         {
             if (service == null)
             {
-                ServiceAt(8731);
+                ServiceAt(ServicePort);
                 FaxServer server = new FaxServer();
-                server.Start(8731);
+                server.Start(ServicePort);
                 service = server;
             }
         }

@@ -217,7 +217,7 @@ namespace RENRILIA.Cargo.NetFax.Tests
             }
             finally
             {
-                Ui.ServiceAt(8731);
+                Ui.ServiceAt(Ui.ServicePort);
             }
         }
 
