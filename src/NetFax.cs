@@ -36,8 +36,8 @@ namespace RENRILIA.Cargo.NetFax
         public string Pathfile = "";
 
         /// <summary>
-        /// Set Pathfile before funSendFaxSingle. An empty or malformed path makes that call return
-        /// -3, while a missing file is sent with empty content.
+        /// Set Pathfile before funSendFaxSingle. An empty or malformed path, or a file that cannot
+        /// be read, makes that call return -3.
         /// </summary>
         public NetFax()
         {
@@ -55,7 +55,7 @@ namespace RENRILIA.Cargo.NetFax
         public int funSendFaxSingle(DataRow inputrow, ref DataRow outputrow, SendFax sendfax, ref string strErr, ref string strInputXML)
         {
             // Returns -1 when login fails, -2 when the config file or login settings are missing,
-            // and -3 when the fax path is invalid. 0 covers an accepted reply, a rejected reply
+            // and -3 when the fax file cannot be read. 0 covers an accepted reply, a rejected reply
             // and a send call that returned nothing, so check strErr and inputrow. inputrow needs
             // the columns faxnum, submitflg, submitcn, failedReason, BatchNo and RefID.
             int ret = 0;
@@ -85,6 +85,7 @@ namespace RENRILIA.Cargo.NetFax
             else
             {
                 //加载基础配置
+                dsParms.Clear();
                 dsParms.ReadXml(parmsPath);
                 if (dsParms != null && dsParms.Tables.Contains("Hosts"))
                 {
@@ -149,8 +150,7 @@ namespace RENRILIA.Cargo.NetFax
                         strInputData.Append("       <FileInfo> ");
                         strInputData.Append("\t         <SrcName>" + faxfile.SrcName + "</SrcName> ");
                         // The whole file as Base64 is about 4/3 of its size: a 3000-byte file
-                        // gives 4000 characters. It is empty, with FileSize 0, when the file could
-                        // not be read.
+                        // gives 4000 characters.
                         strInputData.Append("\t         <FileContent>" + faxfile.FileContent + "</FileContent> ");
                         strInputData.Append("\t         <FileSize>" + faxfile.FileSize + "</FileSize> ");
                         strInputData.Append("       </FileInfo> ");
@@ -292,6 +292,7 @@ namespace RENRILIA.Cargo.NetFax
             else
             {
                 //加载基础配置
+                dsParms.Clear();
                 dsParms.ReadXml(parmsPath);
                 if (dsParms != null && dsParms.Tables.Contains("Hosts"))
                 {
@@ -337,7 +338,9 @@ namespace RENRILIA.Cargo.NetFax
                         //查询发送状态
                         strOutPutXML = funYtDoAction(strInputData.ToString(), ref strErr);
                         XmlDocument doc = new XmlDocument();
-                        doc.LoadXml(strOutPutXML.ToString());
+                        // funYtDoAction returns an empty string when the call throws; that reads as
+                        // a reply with no fields, so the row stays unfinished for the next query.
+                        doc.LoadXml(strOutPutXML != "" ? strOutPutXML : "<DataInfo />");
                         XmlNode root = doc.SelectSingleNode("DataInfo");//查找<DataInfo> 
                         XmlNodeList nodelist = root.ChildNodes;
 
@@ -373,6 +376,7 @@ namespace RENRILIA.Cargo.NetFax
                         }
                        
                     }
+                    funCloseSession(masterkey, ref strErr);
                 }
                 else
                 {
@@ -552,7 +556,7 @@ namespace RENRILIA.Cargo.NetFax
         private string funEncodeBase64(string filename, ref int filesize)
         {
             // Reads the whole file into memory; the int casts limit it to files below 2 GB. Any
-            // error returns an empty string with filesize 0 and no message.
+            // error sets filesize 0 and is thrown on to the caller.
             string encode = "";
             try
             {
@@ -567,7 +571,7 @@ namespace RENRILIA.Cargo.NetFax
             catch
             {
                 filesize = 0;
-                return "";
+                throw;
             }
         }
 
@@ -590,6 +594,7 @@ namespace RENRILIA.Cargo.NetFax
                 }
 
                 //加载基础配置
+                dsParms.Clear();
                 dsParms.ReadXml(parmsPath);
                 if (dsParms != null && dsParms.Tables.Contains("Hosts"))
                 {
@@ -648,8 +653,8 @@ namespace RENRILIA.Cargo.NetFax
         /// <returns></returns>
         private int funGetFaxFileInfo(ref FaxFile faxfile, ref string strErr)
         {
-            // Returns -1 only when Pathfile is not a usable path. A missing or unreadable file
-            // still returns 0 with empty content and FileSize "0".
+            // Returns -1, with the error in strErr, when Pathfile is not a usable path or the file
+            // cannot be read.
             try
             {
                 int filelength = 0;

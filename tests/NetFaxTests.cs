@@ -69,7 +69,9 @@ namespace RENRILIA.Cargo.NetFax.Tests
             DataTable faxes = FaxList("01012345678", "02087654321", "075512345678,208");
             string strErr, strInputXML;
             Assert.Equal(0, Send(faxes.Rows[0], document, DateTime.Now, out strErr, out strInputXML));
-            Assert.Equal(0, Send(faxes.Rows[1], Path.Combine(folder, "missing.txt"), DateTime.Now, out strErr, out strInputXML));
+            string empty = Path.Combine(folder, "empty.txt");
+            File.WriteAllText(empty, "");
+            Assert.Equal(0, Send(faxes.Rows[1], empty, DateTime.Now, out strErr, out strInputXML));
             Assert.Equal(0, Send(faxes.Rows[2], document, DateTime.Now.AddHours(1), out strErr, out strInputXML));
             foreach (DataRow row in faxes.Rows)
             {
@@ -84,6 +86,11 @@ namespace RENRILIA.Cargo.NetFax.Tests
             Assert.Equal("-1", faxes.Rows[1]["sendflg"]);
             Assert.Equal("发送失败", faxes.Rows[1]["sendcn"]);
             Assert.Equal("失败原因：文件不存在", faxes.Rows[1]["failedReason"]);
+            Assert.Equal("0", faxes.Rows[2]["sendflg"]);
+            // The stand-in cannot read a query whose batch number holds a bare "&", and answers it
+            // with a fault: the fax stays unfinished.
+            faxes.Rows[2]["BatchNo"] = "B&1";
+            Assert.Same(faxes.Rows[2], new NetFax().funCheckSendState(faxes.Rows[2]));
             Assert.Equal("0", faxes.Rows[2]["sendflg"]);
         }
 
