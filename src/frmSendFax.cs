@@ -99,25 +99,33 @@ namespace RENRILIA.Cargo.NetFax
                 sendfax.SendTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             }
 
-            senddt = funSetFaxList(strFaxNumList, senddt);
-            dataGridView1.DataSource = senddt;
-            // The grid adds a column, named after the field, for each table field that the designer
-            // columns do not bind; the flag and key fields among them are hidden.
-            dataGridView1.Columns["submitflg"].Visible = false;
-            dataGridView1.Columns["sendflg"].Visible = false;
-            dataGridView1.Columns["BatchNo"].Visible = false;
-            dataGridView1.Columns["RefID"].Visible = false;
+            // The grid takes the new table under the lock of the table it showed, so that a send
+            // still running does not update the grid meanwhile.
+            lock (dataGridView1.DataSource ?? dataGridView1)
+            {
+                senddt = funSetFaxList(strFaxNumList, senddt);
+                dataGridView1.DataSource = senddt;
+                // The grid adds a column, named after the field, for each table field that the
+                // designer columns do not bind; the flag and key fields among them are hidden.
+                dataGridView1.Columns["submitflg"].Visible = false;
+                dataGridView1.Columns["sendflg"].Visible = false;
+                dataGridView1.Columns["BatchNo"].Visible = false;
+                dataGridView1.Columns["RefID"].Visible = false;
+            }
 
-            // Submission and status polling run on two threads that share senddt and lock it
-            // for each row's turn. The status thread only picks up rows once the submit thread
-            // has set submitflg to "1". Both are background threads, so they end with the program.
+            // Submission and status polling run on two threads that share this send's table and
+            // lock it for each row's turn; a later send gets a table and threads of its own. The
+            // status thread only picks up rows once the submit thread has set submitflg to "1".
+            // Both are background threads, so they end with the program.
             WindowState = FormWindowState.Minimized;
-            ThreadStart submitStart = new ThreadStart(star);
+            DataTable sendTable = senddt;
+            ThreadStart submitStart = new ThreadStart(delegate() { star(sendTable); });
             this.pri_threadSubmit = new Thread(submitStart);
             this.pri_threadSubmit.IsBackground = true;
             this.pri_threadSubmit.Start();
 
-            ThreadStart SendFlgStart = new ThreadStart(funSendFlg);
+            Thread submitThread = this.pri_threadSubmit;
+            ThreadStart SendFlgStart = new ThreadStart(delegate() { funSendFlg(sendTable, submitThread); });
             this.pri_threadSend = new Thread(SendFlgStart);
             this.pri_threadSend.IsBackground = true;
             this.pri_threadSend.Start();
@@ -753,9 +761,10 @@ namespace RENRILIA.Cargo.NetFax
         private bool funCheckResendTimesFormat(string strResendTimes)
         {
 
+            // Whole minutes only, as the 30-minute check reads them.
             try
             {
-                double d = Convert.ToDouble(strResendTimes);
+                int d = Convert.ToInt32(strResendTimes);
 
             }
             catch
@@ -875,9 +884,11 @@ namespace RENRILIA.Cargo.NetFax
             return dt;
         }
 
-        private void star()
+        private void star(DataTable senddt)
         {
             DataRow dr = null;
+            // This thread uses its own NetFax instance, so a later send's thread does not share it.
+            NetFax netfax = new NetFax();
             string strMessage = "";
             string strInputXML = "";
             int i = 0;
@@ -888,8 +899,13 @@ namespace RENRILIA.Cargo.NetFax
                 for (int j = 0; j < senddt.Rows.Count; j++)
                 lock (senddt)
                 {
+                    // Rows already submitted or refused are not sent again on a later pass.
+                    if (senddt.Rows[j]["submitflg"].ToString() != "0")
+                    {
+                        continue;
+                    }
                     senddt.Rows[j]["submitcn"] = "正在提交";
-                    dataGridView1.DataSource = senddt;
+                    dataGridView1.DataSource = this.senddt;
                     netfax.Pathfile = pathFile;
                     if (netfax.funSendFaxSingle(senddt.Rows[j], ref dr, sendfax, ref strMessage, ref strInputXML) == 0)
                     {
@@ -901,7 +917,7 @@ namespace RENRILIA.Cargo.NetFax
 
                             senddt.Rows[j]["submitflg"] = dr["submitflg"];
                             senddt.Rows[j]["submitcn"] = dr["submitcn"];
-                            dataGridView1.DataSource = senddt;
+                            dataGridView1.DataSource = this.senddt;
                             if (dr["submitflg"].ToString() == "1" || dr["submitflg"].ToString() == "-1")
                             {
                                 i++;
@@ -910,15 +926,18 @@ namespace RENRILIA.Cargo.NetFax
                         }
                         else
                         {
+                            // The row is refused and counted once, whatever the answer, and the
+                            // loop goes on with the next row.
+                            senddt.Rows[j]["submitflg"] = "-1";
+                            senddt.Rows[j]["submitcn"] = "提交失败";
+                            senddt.Rows[j]["failedReason"] = strMessage;
+                            i++;
                             if (MessageBox.Show("传真提交失败，失败原因：" + strMessage + "点击Yes后，查看输入字符串和返回字符串，并于管理员联系", "错误提示", MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.Yes)
                             {
 
-                                i++;
                                 frmReturnXML frmXML = new frmReturnXML();
                                 frmXML.INPUTXML = strInputXML;
                                 frmXML.ShowDialog();
-                                pri_threadSubmit.Abort();
-                                break;
                             }
                         }
 
@@ -926,15 +945,15 @@ namespace RENRILIA.Cargo.NetFax
                     else
                     {
                         MessageBox.Show("提交失败，失败原因：" + strMessage, "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        pri_threadSubmit.Abort();
+                        Thread.CurrentThread.Abort();
                         i++;
                         break;
                     }
                 }
             }
-            pri_threadSubmit.Abort();
+            Thread.CurrentThread.Abort();
         }
-        private void funSendFlg()
+        private void funSendFlg(DataTable senddt, Thread pri_threadSubmit)
         {
             DataRow dr = null;
             // This thread uses its own NetFax instance, separate from the one the submit thread
@@ -954,7 +973,7 @@ namespace RENRILIA.Cargo.NetFax
                         && senddt.Rows[j]["sendflg"].ToString() == "0")
                     {
                         senddt.Rows[j]["sendcn"] = "正在发送";
-                        dataGridView1.DataSource = senddt;
+                        dataGridView1.DataSource = this.senddt;
                         dr = netfax.funCheckSendState(dr);
                         senddt.Rows[j]["sendflg"] = dr["sendflg"];
                         senddt.Rows[j]["sendcn"] = dr["sendcn"];
@@ -979,8 +998,8 @@ namespace RENRILIA.Cargo.NetFax
                 Thread.Sleep(1000);
             }
 
-            dataGridView1.DataSource = senddt;
-            pri_threadSend.Abort();
+            dataGridView1.DataSource = this.senddt;
+            Thread.CurrentThread.Abort();
         }
 
         private void btnConfig_Click(object sender, EventArgs e)

@@ -131,6 +131,7 @@ namespace RENRILIA.Cargo.NetFax.Tests
         [InlineData("01012345678;010-1234", "3", 0, "传真号码'010-1234'格式错误，请更改")]
         [InlineData("01012345678;01012345678", "3", 0, "传真号码'01012345678'有重复")]
         [InlineData("01012345678", "3a", 0, "重发间隔时间'3a'格式错误，请更改")]
+        [InlineData("01012345678", "1.5", 0, "重发间隔时间'1.5'格式错误，请更改")]
         [InlineData("01012345678", "31", 0, "重发间隔时间为30分钟以内，请重新设定")]
         [InlineData("01012345678", "3", -1, "发送时间早于当前时间，请重新设定")]
         [InlineData("01012345678", "3", 32, "发送时间大于当前时间超过一个月，请重新设定")]
@@ -182,23 +183,50 @@ namespace RENRILIA.Cargo.NetFax.Tests
         }
 
         [Fact]
-        public void UnansweredSubmissionShowsTheRequestXmlOnYes()
+        public void UnansweredSubmissionShowsTheRequestXmlOnYesAndGoesOn()
         {
             // The stand-in cannot read a request whose page header holds a bare "&", and answers
             // it with a fault.
             Ui.Get<TextBox>(form, "txtPageHead").Text = "To: A&B";
-            Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678";
+            Ui.Get<TextBox>(form, "txtFaxNumList").Text = "01012345678;02087654321";
             List<string> said = Ui.Answer(Ui.Press("Yes"), delegate(Form shown)
             {
                 shown.Close();
                 return ((frmReturnXML)shown).INPUTXML;
-            });
+            }, Ui.Press("No"));
             Ui.Get<Button>(form, "btnSendFax").PerformClick();
-            Assert.True(Ui.WaitFor(() => said.Count == 2));
+            Assert.True(Ui.WaitFor(() => said.Count == 3));
             Assert.StartsWith("传真提交失败，失败原因：", said[0]);
             Assert.Contains("<ActionCode>Fax01</ActionCode>", said[1]);
             Assert.Contains("<PageHead>To: A&B</PageHead>", said[1]);
+            Assert.StartsWith("传真提交失败，失败原因：", said[2]);
             Assert.True(LoopsEnded());
+            foreach (DataRow fax in form.funsenddt().Rows)
+            {
+                Assert.Equal("提交失败", fax["submitcn"]);
+                Assert.StartsWith("传真发送失败，失败原因：", fax["failedReason"].ToString());
+            }
+        }
+
+        [Fact]
+        public void SendingAgainLeavesTheFirstFaxesToTheirEnd()
+        {
+            TextBox numbers = Ui.Get<TextBox>(form, "txtFaxNumList");
+            numbers.Text = "01012345678;02087654321";
+            Ui.Get<Button>(form, "btnSendFax").PerformClick();
+            DataTable first = form.funsenddt();
+            // Sent again while the first send's loops still run.
+            numbers.Text = "075512345678";
+            Ui.Get<Button>(form, "btnSendFax").PerformClick();
+            Assert.True(LoopsEnded());
+            Assert.Equal("发送成功", form.funsenddt().Rows[0]["sendcn"]);
+            Assert.True(Ui.WaitFor(delegate()
+            {
+                lock (first)
+                {
+                    return first.Rows[0]["sendcn"].ToString() == "发送成功" && first.Rows[1]["sendcn"].ToString() == "发送成功";
+                }
+            }));
         }
 
         [Fact]
