@@ -596,7 +596,6 @@ namespace RENRILIA.Cargo.NetFax
 
         private DataTable senddt = new DataTable();
         private SendFax sendfax = new SendFax();
-        private NetFax netfax = new NetFax();
         private string strConfigFlg = "Close";
         private string k;
         private Button btnSendFax;
