@@ -60,8 +60,7 @@ namespace RENRILIA.Cargo.NetFax
             // the columns faxnum, submitflg, submitcn, failedReason, BatchNo and RefID.
             int ret = 0;
             int intResult = 0;
-            int intResult1 = 0;
-            int intCount = 0;
+            int intFileResult = 0;
             string strOutPutXML = "";
             string strErrCode = "";
             string FaxNum = "";
@@ -72,11 +71,10 @@ namespace RENRILIA.Cargo.NetFax
             FaxFile faxfile = new FaxFile();
             strInputXML = "";
             strErr = "";
-            strInputXML = "";
 
             // The file is checked before any network call, so a missing file returns -2 with
             // nothing sent.
-            parmsPath = System.IO.Path .Combine(Helper.startupPath,"FaxConfigHost.xml");
+            parmsPath = Path.Combine(Helper.startupPath,"FaxConfigHost.xml");
             if (!File.Exists(parmsPath))
             {
                 strErr = "参数配置文件不存在";
@@ -111,8 +109,8 @@ namespace RENRILIA.Cargo.NetFax
                 if (intResult == 0)
                 {
                     //提取传真文件
-                    intResult1 = funGetFaxFileInfo(ref faxfile, ref strErr);
-                    if (intResult1 == 0)
+                    intFileResult = funGetFaxFileInfo(ref faxfile, ref strErr);
+                    if (intFileResult == 0)
                     {
                         FaxNum = inputrow["faxnum"].ToString();
 
@@ -163,7 +161,7 @@ namespace RENRILIA.Cargo.NetFax
                         if (strOutPutXML != "" && strOutPutXML != null)
                         {
                             XmlDocument doc = new XmlDocument();
-                            doc.LoadXml(strOutPutXML.ToString());
+                            doc.LoadXml(strOutPutXML);
                             // The reply is walked as DataInfo, then each child group, then its
                             // fields; only names at that third level are matched.
                             XmlNode root = doc.SelectSingleNode("DataInfo");//查找<DataInfo> 
@@ -188,7 +186,6 @@ namespace RENRILIA.Cargo.NetFax
                                         {
                                             inputrow["submitflg"] = "1";
                                             inputrow["submitcn"] = "提交成功";
-                                            intCount++;
                                             boolSendFlg = true;
                                         }
                                         else
@@ -280,10 +277,8 @@ namespace RENRILIA.Cargo.NetFax
             StringBuilder strInputData = new StringBuilder();
             MasterKey masterkey = new MasterKey();
             FaxLogin faxlogin = new FaxLogin();
-            SendFax sendfax = new SendFax();
-            System.Collections.ArrayList arrBatchNo = new System.Collections.ArrayList();
 
-            parmsPath = System.IO.Path .Combine(Helper.startupPath,"FaxConfigHost.xml");
+            parmsPath = Path.Combine(Helper.startupPath,"FaxConfigHost.xml");
             if (!File.Exists(parmsPath))
             {
                 strErr = "参数配置文件不存在";
@@ -433,7 +428,7 @@ namespace RENRILIA.Cargo.NetFax
                     if (strOutPutXML != "" && strOutPutXML != null)
                     {
                         XmlDocument doc = new XmlDocument();
-                        doc.LoadXml(strOutPutXML.ToString());
+                        doc.LoadXml(strOutPutXML);
                         XmlNode root = doc.SelectSingleNode("DataInfo");//查找<DataInfo> 
                         XmlNodeList nodelist = root.ChildNodes;
 
@@ -510,7 +505,6 @@ namespace RENRILIA.Cargo.NetFax
 
             // Sends LogOut with an empty AppKey and ignores the reply; strErr ends empty unless
             // the call throws.
-            string strOutPutXML;
             StringBuilder strInputData = new StringBuilder();
             strInputData.Append("     <DataInfo>  ");
             strInputData.Append("        <ActionUserInfo> ");
@@ -520,7 +514,7 @@ namespace RENRILIA.Cargo.NetFax
             strInputData.Append("            <SessionKey>" + masterkey.SessionKey + "</SessionKey>  ");
             strInputData.Append("        </ActionUserInfo> ");
             strInputData.Append("    </DataInfo> ");
-            strOutPutXML = funYtDoAction(strInputData.ToString(), ref strErr);
+            funYtDoAction(strInputData.ToString(), ref strErr);
         }
 
         /// <summary>
@@ -537,7 +531,7 @@ namespace RENRILIA.Cargo.NetFax
             strErr = "";
             try
             {
-                RENRILIA.Cargo.NetFax.cn.tel99.service.YtFaxWebService service = new RENRILIA.Cargo.NetFax.cn.tel99.service.YtFaxWebService();
+                YtFaxWebService service = new YtFaxWebService();
                 return service.YtDoAction(InPutXML);
             }
             catch (Exception e)
@@ -587,7 +581,7 @@ namespace RENRILIA.Cargo.NetFax
             // table or HostType row still returns 0 and leaves that field unset.
             try
             {
-                parmsPath = System.IO.Path .Combine(Helper.startupPath,"FaxConfigHost.xml");
+                parmsPath = Path.Combine(Helper.startupPath,"FaxConfigHost.xml");
                 if (!File.Exists(parmsPath))
                 {
                     return -1;
