@@ -16,7 +16,7 @@ namespace RENRILIA.Cargo.NetFax
         public frmSendFax()
         {
             InitializeComponent();
-            System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = false;
+            Control.CheckForIllegalCrossThreadCalls = false;
         }
 
         private void btnSendFax_Click(object sender, EventArgs e)
@@ -119,7 +119,7 @@ namespace RENRILIA.Cargo.NetFax
             // Both are background threads, so they end with the program.
             WindowState = FormWindowState.Minimized;
             DataTable sendTable = senddt;
-            ThreadStart submitStart = new ThreadStart(delegate() { star(sendTable); });
+            ThreadStart submitStart = new ThreadStart(delegate() { funSubmitFax(sendTable); });
             this.pri_threadSubmit = new Thread(submitStart);
             this.pri_threadSubmit.IsBackground = true;
             this.pri_threadSubmit.Start();
@@ -133,8 +133,8 @@ namespace RENRILIA.Cargo.NetFax
 
         public String FLG
         {
-            get { return k; }
-            set { k = value; }
+            get { return strFlg; }
+            set { strFlg = value; }
         }
         public string funFlg()
         {
@@ -597,7 +597,7 @@ namespace RENRILIA.Cargo.NetFax
         private DataTable senddt = new DataTable();
         private SendFax sendfax = new SendFax();
         private string strConfigFlg = "Close";
-        private string k;
+        private string strFlg;
         private Button btnSendFax;
 
         public SendFax funsendfax()
@@ -733,19 +733,19 @@ namespace RENRILIA.Cargo.NetFax
         /// </summary>
         /// <param name="strFaxNums"></param>
         /// <returns></returns>
-        private bool funCheckFaxNumFormat(string[] strFaxNums, ref string strSameFaxNum)
+        private bool funCheckFaxNumFormat(string[] strFaxNums, ref string strWrongFaxNum)
         {
 
             for (int i = 0; i < strFaxNums.Length; i++)
             {
                 try
                 {
-                    double d = Convert.ToDouble(strFaxNums[i]);
+                    Convert.ToDouble(strFaxNums[i]);
 
                 }
                 catch
                 {
-                    strSameFaxNum = strFaxNums[i];
+                    strWrongFaxNum = strFaxNums[i];
                     return false;
                 }
             }
@@ -763,7 +763,7 @@ namespace RENRILIA.Cargo.NetFax
             // Whole minutes only, as the 30-minute check reads them.
             try
             {
-                int d = Convert.ToInt32(strResendTimes);
+                Convert.ToInt32(strResendTimes);
 
             }
             catch
@@ -784,7 +784,7 @@ namespace RENRILIA.Cargo.NetFax
 
             try
             {
-                DateTime dt = Convert.ToDateTime(strSendTime);
+                Convert.ToDateTime(strSendTime);
 
             }
             catch
@@ -794,11 +794,11 @@ namespace RENRILIA.Cargo.NetFax
 
             // Codes: -1 means unparseable, -2 means earlier than now, -3 means more than 30 days
             // ahead, 0 means accepted. Each call reads DateTime.Now again.
-            if (DateTime.Compare(System.DateTime.Now, DateTime.Parse(strSendTime)) > 0)
+            if (DateTime.Compare(DateTime.Now, DateTime.Parse(strSendTime)) > 0)
             {
                 return -2;
             }
-            else if (int.Parse(DateDiff(System.DateTime.Now, DateTime.Parse(strSendTime))) > 30)
+            else if (int.Parse(DateDiff(DateTime.Now, DateTime.Parse(strSendTime))) > 30)
             {
                 return -3;
             }
@@ -823,12 +823,10 @@ namespace RENRILIA.Cargo.NetFax
 
         private string DateDiff(DateTime DateTime1, DateTime DateTime2)
         {
-            string dateDiff = null;
             TimeSpan ts1 = new TimeSpan(DateTime1.Ticks);
             TimeSpan ts2 = new TimeSpan(DateTime2.Ticks);
             TimeSpan ts = ts1.Subtract(ts2).Duration();
-            dateDiff = ts.Days.ToString();
-            return dateDiff;
+            return ts.Days.ToString();
         }
 
         private void labConfig_Click(object sender, EventArgs e)
@@ -883,7 +881,7 @@ namespace RENRILIA.Cargo.NetFax
             return dt;
         }
 
-        private void star(DataTable senddt)
+        private void funSubmitFax(DataTable senddt)
         {
             DataRow dr = null;
             // This thread uses its own NetFax instance, so a later send's thread does not share it.
@@ -1011,9 +1009,9 @@ namespace RENRILIA.Cargo.NetFax
 
         private void UBSelectCoagent_Click(object sender, EventArgs e)
         {
-            System.Collections.Hashtable hashtableExpress = new System.Collections.Hashtable();
+            System.Collections.Hashtable hashtableDisplayColumns = new System.Collections.Hashtable();
 
-            hashtableExpress.Add("CoagentFax", "传真号");
+            hashtableDisplayColumns.Add("CoagentFax", "传真号");
             frmSelect fSelect = new frmSelect();
             fSelect.ds = null;
             fSelect.tableName = "RENRILIACargo..Coagent";
@@ -1021,7 +1019,7 @@ namespace RENRILIA.Cargo.NetFax
             fSelect.textKey = "CoagentNameCN";
             fSelect.secuString = "CoagentStatusID='Normal'";
             fSelect.searchText = "";
-            fSelect.htOtherDisplayColumns = hashtableExpress;
+            fSelect.htOtherDisplayColumns = hashtableDisplayColumns;
             if (DialogResult.OK == fSelect.ShowDialog())
             {
                 string sreturnText = fSelect.returnText;
