@@ -30,7 +30,7 @@ namespace RENRILIA.Cargo.NetFax
         /// <summary>
         /// 选择日期和时间
         /// </summary>
-        private string strDateTimeValue;
+        private string strPickedDateTimeValue;
 
         protected override void Dispose(bool disposing)
         {
@@ -163,7 +163,7 @@ namespace RENRILIA.Cargo.NetFax
         private void UCDateTimePick_Load(object sender, EventArgs e)
         {
             //日期和时间都初始化为当前时间
-            strDateTimeValue = DateTime.Now.ToString();
+            strPickedDateTimeValue = DateTime.Now.ToString();
             //隐藏日期和时间选择
             panel1.Visible = false;
             btnOK.Enabled = false;
@@ -176,19 +176,19 @@ namespace RENRILIA.Cargo.NetFax
         private void monthCalendar1_DateSelected(object sender, DateRangeEventArgs e)
         {
             // Date from the calendar and time of day from the time picker, joined by one space.
-            strDateTimeValue = e.End.ToString("yyyy-MM-dd") + " " + this.dateTimePicker1.Value.ToString("HH:mm:ss");
+            strPickedDateTimeValue = e.End.ToString("yyyy-MM-dd") + " " + this.dateTimePicker1.Value.ToString("HH:mm:ss");
         }
 
         private void dateTimePicker1_ValueChanged(object sender, EventArgs e)
         {
             // Same composition as the date handler, so changing either picker yields a full date
             // and time.
-            strDateTimeValue = this.monthCalendar1.SelectionEnd.ToString("yyyy-MM-dd") + " " + this.dateTimePicker1.Value.ToString("HH:mm:ss");
+            strPickedDateTimeValue = this.monthCalendar1.SelectionEnd.ToString("yyyy-MM-dd") + " " + this.dateTimePicker1.Value.ToString("HH:mm:ss");
         }
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            this.txtDateTimeValue.Text = strDateTimeValue;
+            this.txtDateTimeValue.Text = strPickedDateTimeValue;
             // Copied from the text box so the shown text and the property hold the same string.
             DateTimeValue = txtDateTimeValue.Text;
             //隐藏日期和时间选择
