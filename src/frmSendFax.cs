@@ -902,6 +902,8 @@ namespace RENRILIA.Cargo.NetFax
                         continue;
                     }
                     senddt.Rows[j]["submitcn"] = "正在提交";
+                    // The grid is pointed at the newest send's table (the field), not at this
+                    // thread's own, so an earlier send still running does not take the grid back.
                     dataGridView1.DataSource = this.senddt;
                     netfax.Pathfile = pathFile;
                     if (netfax.funSendFaxSingle(senddt.Rows[j], ref dr, sendfax, ref strMessage, ref strInputXML) == 0)
